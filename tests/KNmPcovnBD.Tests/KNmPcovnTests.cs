@@ -24,7 +24,7 @@ namespace KNmPcovnBD.Tests
             return bridge;
         }
 
-        static string Text(object packet)
+        internal static string Text(object packet)
         {
             return Encoding.UTF8.GetString((byte[])packet);
         }
@@ -206,7 +206,7 @@ namespace KNmPcovnBD.Tests
                 object owner = "";
                 int registros;
                 object parametros = "a";
-                Assert.Equal("AS_GetRecords|dspEmpleados|1|0||a|", Encoding.UTF8.GetString((byte[])records.AS_GetRecords("dspEmpleados", 1, out registros, 0, "", ref parametros, ref owner)));
+                Assert.Equal("AS_GetRecords|dspEmpleados|1|0||a|", KNmPcovnTests.Text(records.AS_GetRecords("dspEmpleados", 1, out registros, 0, "", ref parametros, ref owner)));
                 object salida;
                 string error;
                 Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
