@@ -2,7 +2,6 @@
 namespace Example
 {
     using System;
-    using System.Linq;
     using System.Text;
     using KNmPcovnBD;
 
