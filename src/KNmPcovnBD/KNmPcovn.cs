@@ -105,8 +105,9 @@ namespace KNmPcovnBD
 
 
         /// <summary>
-        /// Retries once after a communication error or a timeout. A null result becomes DBNull so
-        /// the COM caller gets an empty variant.
+        /// Retries once after a communication error. After a timeout it reconnects but raises the
+        /// timeout without sending the delta again, as the server may already have applied it. A
+        /// null result becomes DBNull so the COM caller gets an empty variant.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -127,11 +128,10 @@ namespace KNmPcovnBD
                 reintento = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return reintento == null ? System.DBNull.Value : reintento;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                reintento = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return reintento == null ? System.DBNull.Value : reintento;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -591,16 +591,16 @@ namespace KNmPcovnBD
         }
 
         /// <summary>
-        /// The only method outside the AS_ family that reconnects and retries once, on both a
-        /// communication error and a timeout. The cast is repeated inside the handlers because the
-        /// retry needs its own input.
+        /// The only method outside the AS_ family that reconnects and retries once, after a
+        /// communication error. After a timeout it reconnects but raises the timeout without running
+        /// the statement again, as the server may already have run it. The cast is repeated inside
+        /// the handler because the retry needs its own input.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             object[] retorno;
             int v_retorno;
             object[] salida;
-            int resultado;
             object[] entrada;
             int resultadoReintento;
             try
@@ -624,14 +624,10 @@ namespace KNmPcovnBD
                 return resultadoReintento;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
                 InicializaServer();
-                retorno = (object[])pDataIN;
-                resultado = com.EjecutarSQL(retorno, out salida, out pStError);
-                pDataOUT = salida;
-                return resultado;
-
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

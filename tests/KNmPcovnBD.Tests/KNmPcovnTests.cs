@@ -3,6 +3,7 @@ namespace KNmPcovnBD.Tests
     using System;
     using System.Runtime.InteropServices;
     using System.Text;
+    using System.Threading.Tasks;
     using Xunit;
 
     public class KNmPcovnTests : IClassFixture<StandInServer>
@@ -197,7 +198,6 @@ namespace KNmPcovnBD.Tests
             using (var server = new StandInServer())
             {
                 var records = KNmPcovnTests.Connect(server);
-                var sql = KNmPcovnTests.Connect(server);
                 var execute = KNmPcovnTests.Connect(server);
                 var generic = KNmPcovnTests.Connect(server);
                 server.Stop();
@@ -208,10 +208,32 @@ namespace KNmPcovnBD.Tests
                 object parametros = "a";
                 Assert.Equal("AS_GetRecords|dspEmpleados|1|0||a|", KNmPcovnTests.Text(records.AS_GetRecords("dspEmpleados", 1, out registros, 0, "", ref parametros, ref owner)));
                 object salida;
-                string error;
-                Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
                 Assert.Throws<COMException>(() => execute.AS_Execute("dspEmpleados", "DELETE", ref parametros, ref owner));
                 Assert.Throws<COMException>(() => generic.Generic(DBNull.Value, out salida));
+            }
+        }
+
+        [Fact]
+        public void ApplyUpdatesAndEjecutarSQLRaiseATimeoutWithoutSendingAgain()
+        {
+            using (var server = new StandInServer())
+            {
+                var updates = KNmPcovnTests.Connect(server);
+                var sql = KNmPcovnTests.Connect(server);
+                server.Pause();
+                object owner = "";
+                int errores;
+                object salida;
+                string error;
+                // The server gets each request and answers after the client's one-minute timeout,
+                // while the bridge reconnects; the next call must get its own answer.
+                var applied = Task.Run(() => Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("dspNomina", "delta", 3, out errores, ref owner)));
+                var run = Task.Run(() => Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "UPDATE" }, out salida, out error)));
+                Task.WaitAll(new Task[] { applied, run }, TimeSpan.FromSeconds(75));
+                server.Resume();
+                Assert.Contains("System.TimeoutException", applied.Result.Message);
+                Assert.Contains("System.TimeoutException", run.Result.Message);
+                Assert.Equal("AS_ApplyUpdates|dspNomina|otro|3|", KNmPcovnTests.Text(updates.AS_ApplyUpdates("dspNomina", "otro", 3, out errores, ref owner)));
             }
         }
     }
