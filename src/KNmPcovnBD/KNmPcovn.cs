@@ -73,8 +73,12 @@ namespace KNmPcovnBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the current channel without closing it, so every later call goes through
-            // the new one.
+            // Aborts the current channel, which after a dropped connection can't be closed, and
+            // replaces it, so every later call goes through the new one.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IPcovService>(valueA,valueB).Channel;
         }
 

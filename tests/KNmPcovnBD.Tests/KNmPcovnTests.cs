@@ -216,11 +216,15 @@ namespace KNmPcovnBD.Tests
         [Fact]
         public void ApplyUpdatesAndEjecutarSQLRaiseATimeoutWithoutSendingAgain()
         {
+            // One server each: Mono's host stops taking new sessions when two of its sessions are
+            // aborted together.
             using (var server = new StandInServer())
+            using (var other = new StandInServer())
             {
                 var updates = KNmPcovnTests.Connect(server);
-                var sql = KNmPcovnTests.Connect(server);
+                var sql = KNmPcovnTests.Connect(other);
                 server.Pause();
+                other.Pause();
                 object owner = "";
                 int errores;
                 object salida;
@@ -231,6 +235,7 @@ namespace KNmPcovnBD.Tests
                 var run = Task.Run(() => Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "UPDATE" }, out salida, out error)));
                 Task.WaitAll(new Task[] { applied, run }, TimeSpan.FromSeconds(75));
                 server.Resume();
+                other.Resume();
                 Assert.Contains("System.TimeoutException", applied.Result.Message);
                 Assert.Contains("System.TimeoutException", run.Result.Message);
                 Assert.Equal("AS_ApplyUpdates|dspNomina|otro|3|", KNmPcovnTests.Text(updates.AS_ApplyUpdates("dspNomina", "otro", 3, out errores, ref owner)));
