@@ -13,8 +13,8 @@ namespace KNmPcovnBD
         void Set_Appserver(string valueA, string valueB);
 
         /// <summary>
-        /// Returns 0 with the error in p_txtError when the connection fails, rather than raising a
-        /// COM error.
+        /// Returns 1, the failure code, with the error in p_txtError when the connection fails,
+        /// rather than raising a COM error.
         /// </summary>
         int ProgramLogin(
                       object p_data_in,

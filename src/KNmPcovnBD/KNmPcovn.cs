@@ -47,8 +47,8 @@ namespace KNmPcovnBD
 
         /// <summary>
         /// Requires that Set_Appserver and ProgramLogin have both run once; otherwise it reconnects
-        /// to null values and logs in with null input. A login result of 1 is raised to the caller
-        /// as a COMException carrying the server's error text.
+        /// to null values and logs in with null input. A login result of 1, refused or failed, is
+        /// raised to the caller as a COMException carrying the error text.
         /// </summary>
         void InicializaServer()
         {
@@ -397,13 +397,13 @@ namespace KNmPcovnBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException e)
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

@@ -179,7 +179,7 @@ namespace KNmPcovnBD.Tests
     public class ReconnectTests
     {
         [Fact]
-        public void ProgramLoginReturnsZeroWithTheErrorWhenTheServerHasGone()
+        public void ProgramLoginReturnsOneWithTheErrorWhenTheServerHasGone()
         {
             var server = new StandInServer();
             var bridge = new KNmPcovn();
@@ -187,7 +187,7 @@ namespace KNmPcovnBD.Tests
             server.Stop();
             object salida;
             string error;
-            Assert.Equal(0, bridge.ProgramLogin(new object[] { "ana", "secreto" }, out salida, out error));
+            Assert.Equal(1, bridge.ProgramLogin(new object[] { "ana", "secreto" }, out salida, out error));
             Assert.Equal(0, salida);
             Assert.NotEmpty(error);
         }
