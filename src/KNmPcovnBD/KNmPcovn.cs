@@ -39,8 +39,8 @@ namespace KNmPcovnBD
         /// Address and region kept by Set_Appserver so a later reconnect builds the channel against
         /// the same server.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_appserver;
+        string g_region;
         public KNmPcovn() 
         {     
         }
@@ -52,7 +52,7 @@ namespace KNmPcovnBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_appserver, g_region);
             // Any exception thrown here or by the retry that follows is not caught by the sibling
             // catch clauses, so it reaches the COM caller unwrapped.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -71,8 +71,8 @@ namespace KNmPcovnBD
         /// </param>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_appserver = valueA;
+            g_region = valueB;
             // Aborts the current channel, which after a dropped connection can't be closed, and
             // replaces it, so every later call goes through the new one.
             if (com != null)

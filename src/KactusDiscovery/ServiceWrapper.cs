@@ -4,16 +4,16 @@ namespace KactusDiscovery
     using System.ServiceModel;
 
     /// <summary>
-    /// Opens a session channel of T to the application server at valueA (net.tcp://host:port),
-    /// on the endpoint named after the region valueB (net.tcp://host:port/REGION).
+    /// Opens a session channel of T to the application server at appserver (net.tcp://host:port),
+    /// on the endpoint named after the region (net.tcp://host:port/REGION).
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string appserver, string region)
         {
-            var address = new EndpointAddress(valueA.TrimEnd('/') + "/" + valueB);
+            var address = new EndpointAddress(appserver.TrimEnd('/') + "/" + region);
             Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), address).CreateChannel();
         }
     }
