@@ -378,14 +378,14 @@ namespace KNmPcovnBD
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
             object[] arreglo;
-            object[] Arreglo;
+            object[] arregloSalida;
             int retorno;
             try
             {
                 g_data_in = p_data_in;
                  arreglo = (object[])p_data_in;
-                 retorno = com.ProgramLogin(arreglo, out Arreglo,out p_txtError);
-                p_data_out = Arreglo;
+                 retorno = com.ProgramLogin(arreglo, out arregloSalida,out p_txtError);
+                p_data_out = arregloSalida;
                 return retorno;
             }
             catch (FaultException e)
