@@ -229,7 +229,7 @@ namespace KNmPcovnBD
 
             try
             {
-                v_retorno = (object)com.AS_DataRequest(ProviderName, arrData);
+                v_retorno = com.AS_DataRequest(ProviderName, arrData);
                 return v_retorno;
             }
             catch (FaultException e)
@@ -239,7 +239,7 @@ namespace KNmPcovnBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                v_retorno = (object)com.AS_DataRequest(ProviderName, arrData);
+                v_retorno = com.AS_DataRequest(ProviderName, arrData);
                 return v_retorno;
             }
             catch (TimeoutException e)
