@@ -116,7 +116,6 @@ namespace KNmPcovnBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             object retorno;
-            object reintento;
             try
             {
                 retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -129,8 +128,8 @@ namespace KNmPcovnBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                reintento = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return reintento == null ? System.DBNull.Value : reintento;
+                retorno = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                return retorno == null ? System.DBNull.Value : retorno;
             }
             catch (TimeoutException e)
             {
@@ -598,19 +597,17 @@ namespace KNmPcovnBD
         /// The only method outside the AS_ family that reconnects and retries once, after a
         /// communication error. After a timeout it reconnects but raises the timeout without running
         /// the statement again, as the server may already have run it. The cast is repeated inside
-        /// the handler because the retry needs its own input.
+        /// the handler, where the one in the try block does not count as done.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] retorno;
+            object[] entrada;
             int v_retorno;
             object[] salida;
-            object[] entrada;
-            int resultadoReintento;
             try
             {
-                retorno = (object[])pDataIN;
-                v_retorno = com.EjecutarSQL(retorno, out salida, out pStError);
+                entrada = (object[])pDataIN;
+                v_retorno = com.EjecutarSQL(entrada, out salida, out pStError);
                 pDataOUT = salida;
                 return v_retorno;
 
@@ -623,9 +620,9 @@ namespace KNmPcovnBD
             {
                 InicializaServer();
                 entrada = (object[])pDataIN;
-                resultadoReintento = com.EjecutarSQL(entrada, out salida, out pStError);
+                v_retorno = com.EjecutarSQL(entrada, out salida, out pStError);
                 pDataOUT = salida;
-                return resultadoReintento;
+                return v_retorno;
 
             }
             catch (TimeoutException e)
