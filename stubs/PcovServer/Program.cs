@@ -157,7 +157,11 @@ namespace PcovServer
             PcovService.Providers = args.Skip(2).ToArray();
             var address = args[0].TrimEnd('/') + "/" + args[1];
             var host = new ServiceHost(typeof(PcovService));
-            host.AddServiceEndpoint(typeof(IPcovService), new NetTcpBinding(SecurityMode.None), address);
+            // Mono's listener can miss a connection that arrives just as it starts to wait for one,
+            // and only looks again when that wait (the receive timeout) ends. Sessions stay open
+            // when it ends.
+            var binding = new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = TimeSpan.FromSeconds(1) };
+            host.AddServiceEndpoint(typeof(IPcovService), binding, address);
             // Mono serves ten sessions at a time unless told otherwise.
             host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 100 });
             host.Open();
