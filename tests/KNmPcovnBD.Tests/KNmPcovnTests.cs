@@ -17,8 +17,13 @@ namespace KNmPcovnBD.Tests
 
         internal static KNmPcovn Connect(StandInServer server)
         {
+            return Connect(server.Address);
+        }
+
+        internal static KNmPcovn Connect(string address)
+        {
             var bridge = new KNmPcovn();
-            bridge.Set_Appserver(server.Address, StandInServer.Region);
+            bridge.Set_Appserver(address, StandInServer.Region);
             object salida;
             string error;
             Assert.Equal(0, bridge.ProgramLogin(new object[] { "ana", "secreto" }, out salida, out error));
@@ -216,26 +221,20 @@ namespace KNmPcovnBD.Tests
         [Fact]
         public void ApplyUpdatesAndEjecutarSQLRaiseATimeoutWithoutSendingAgain()
         {
-            // One server each: Mono's host stops taking new sessions when two of its sessions are
-            // aborted together.
             using (var server = new StandInServer())
-            using (var other = new StandInServer())
+            using (var relay = new Relay(server.Address))
             {
-                var updates = KNmPcovnTests.Connect(server);
-                var sql = KNmPcovnTests.Connect(other);
-                server.Pause();
-                other.Pause();
+                var updates = KNmPcovnTests.Connect(relay.Address);
+                var sql = KNmPcovnTests.Connect(relay.Address);
+                relay.Hold();
                 object owner = "";
                 int errores;
                 object salida;
                 string error;
-                // The server gets each request and answers after the client's one-minute timeout,
-                // while the bridge reconnects; the next call must get its own answer.
+                // The server gets each request, but the relay drops its answers, so each call times out
+                // after a minute; the bridge then reconnects, and the next call must get its own answer.
                 var applied = Task.Run(() => Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("dspNomina", "delta", 3, out errores, ref owner)));
                 var run = Task.Run(() => Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "UPDATE" }, out salida, out error)));
-                Task.WaitAll(new Task[] { applied, run }, TimeSpan.FromSeconds(75));
-                server.Resume();
-                other.Resume();
                 Assert.Contains("System.TimeoutException", applied.Result.Message);
                 Assert.Contains("System.TimeoutException", run.Result.Message);
                 Assert.Equal("AS_ApplyUpdates|dspNomina|otro|3|", KNmPcovnTests.Text(updates.AS_ApplyUpdates("dspNomina", "otro", 3, out errores, ref owner)));

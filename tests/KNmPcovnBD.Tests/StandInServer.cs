@@ -5,7 +5,6 @@ namespace KNmPcovnBD.Tests
     using System.IO;
     using System.Net;
     using System.Net.Sockets;
-    using System.Runtime.InteropServices;
 
     /// <summary>Runs the stand-in application server (stubs/PcovServer) under mono on 127.0.0.1.</summary>
     public sealed class StandInServer : IDisposable
@@ -41,21 +40,6 @@ namespace KNmPcovnBD.Tests
         {
             process.StandardInput.Close();
             process.WaitForExit();
-        }
-
-        [DllImport("libc")]
-        static extern int kill(int pid, int signal);
-
-        /// <summary>Stops the server process (SIGSTOP): it keeps its connections but answers nothing.</summary>
-        public void Pause()
-        {
-            kill(process.Id, 19);
-        }
-
-        /// <summary>Lets a paused server run again (SIGCONT); it then handles what it was sent.</summary>
-        public void Resume()
-        {
-            kill(process.Id, 18);
         }
 
         public void Dispose()
